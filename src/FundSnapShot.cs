@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Bralerio.Shared.DataAccess;
-using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF.CommonLib;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;
 using System.Data.SqlClient;
