@@ -101,42 +101,21 @@ namespace Stubs
         /// </summary>
         private static string ReadPart(string text, ref int position)
         {
-            StringBuilder part = new StringBuilder();
             if (position < text.Length && text[position] == '[')
             {
                 position++;
-                while (true)
-                {
-                    if (position >= text.Length)
-                    {
-                        throw Syntax(text);
-                    }
-                    if (text[position] == ']')
-                    {
-                        if (position + 1 >= text.Length || text[position + 1] != ']')
-                        {
-                            position++;
-                            break;
-                        }
-                        position++;
-                    }
-                    part.Append(text[position]);
-                    position++;
-                }
+                return ReadDelimited(text, ref position, ']');
             }
-            else
+            int start = position;
+            while (position < text.Length && (char.IsLetterOrDigit(text[position]) || text[position] == '_'))
             {
-                while (position < text.Length && (char.IsLetterOrDigit(text[position]) || text[position] == '_'))
-                {
-                    part.Append(text[position]);
-                    position++;
-                }
+                position++;
             }
-            if (part.Length == 0)
+            if (position == start)
             {
                 throw Syntax(text);
             }
-            return part.ToString();
+            return text.Substring(start, position - start);
         }
 
         /// <summary>
@@ -144,30 +123,12 @@ namespace Stubs
         /// </summary>
         private static object ReadValue(string text, ref int position)
         {
-            int start = position;
             if (position < text.Length && text[position] == '\'')
             {
-                StringBuilder value = new StringBuilder();
                 position++;
-                while (true)
-                {
-                    if (position >= text.Length)
-                    {
-                        throw Syntax(text);
-                    }
-                    if (text[position] == '\'')
-                    {
-                        if (position + 1 >= text.Length || text[position + 1] != '\'')
-                        {
-                            position++;
-                            return value.ToString();
-                        }
-                        position++;
-                    }
-                    value.Append(text[position]);
-                    position++;
-                }
+                return ReadDelimited(text, ref position, '\'');
             }
+            int start = position;
             if (position < text.Length && text[position] == '-')
             {
                 position++;
@@ -182,6 +143,31 @@ namespace Stubs
                 throw Syntax(text);
             }
             return number;
+        }
+
+        /// <summary>
+        /// Reads up to the closing character, which stands doubled for itself, and past it.
+        /// </summary>
+        private static string ReadDelimited(string text, ref int position, char close)
+        {
+            StringBuilder value = new StringBuilder();
+            while (true)
+            {
+                if (position >= text.Length)
+                {
+                    throw Syntax(text);
+                }
+                if (text[position] == close)
+                {
+                    position++;
+                    if (position >= text.Length || text[position] != close)
+                    {
+                        return value.ToString();
+                    }
+                }
+                value.Append(text[position]);
+                position++;
+            }
         }
 
         private static void SkipSpaces(string text, ref int position)
