@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.Report;
 using Bralerio.Shared.VMGold;
@@ -82,8 +83,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 }
                 dvFundIDs = (DataView)processParameters.Item("TempFundTable").Value;
                 iRows = dvFundIDs.Count;
-                // An empty view skips the loop, and the combined tables stay null;
-                // ds.Tables.Add(null) would then throw.
+                // An empty view skips the loop, and empty tables then stand in for the combined
+                // ones.
                 for (int index = 0; index <= iRows - 1; index++)
                 {
                     if (processParameters.Item("FundSnapShotType") != null && Convert.ToInt32(processParameters.Item("FundSnapShotType").Value) == 1)
@@ -155,9 +156,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                             {
                                 // The dates are sent as text such as "05/Mar/2024", a form SQL
                                 // Server reads regardless of its day/month order setting. Month
-                                // names come from the current culture.
-                                string NavStartDate = Convert.ToDateTime(processParameters.Item("NavStartDate").Value).ToString("dd/MMM/yyyy");
-                                string NavEndDate = Convert.ToDateTime(processParameters.Item("NavEndDate").Value).ToString("dd/MMM/yyyy");
+                                // names are English whatever the current culture.
+                                string NavStartDate = Convert.ToDateTime(processParameters.Item("NavStartDate").Value).ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture);
+                                string NavEndDate = Convert.ToDateTime(processParameters.Item("NavEndDate").Value).ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture);
                                 strSQLQuery = "EXECUTE " + vstrAppDBName + "." + DBSettings.DBObjectOwner + ".spREFundSnapShotNavGet " + Convert.ToInt32(dvFundIDs[index].Row[1]).ToString() + ",1,'" + NavStartDate + "','" + NavEndDate + "'";
                                 dtFundSnapNav = this.dataLibrary.GetDataTable(conn, strSQLQuery, "REFundSnapNavTable");
                             }
@@ -210,6 +211,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                             }
                         }
                     }
+                }
+                if (iRows == 0)
+                {
+                    dtFundSnapCombined = new DataTable("Table");
+                    dtFundSnapAndNavCombined = new DataTable("REFundSnapNavTable");
                 }
                 DataSet ds = new DataSet("REFundSnapShotDataSet");
                 if (processParameters.Item("FundSnapShotType") != null && Convert.ToInt32(processParameters.Item("FundSnapShotType").Value) == 1)
