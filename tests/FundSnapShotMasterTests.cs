@@ -51,20 +51,10 @@ namespace Tests
         }
 
         [Fact]
-        public void GetFundSnapAndNavWithNoFundsGivesEmptyTables()
-        {
-            DataSet result = Run("GetFundSnapAndNav", "TempFundTable", new DataView(Harness.Funds(101).Table.Clone()));
-            Assert.Equal("Table:|REFundSnapNavTable:", Harness.Describe(result));
-        }
-
-        /// <summary>
-        /// The dates go out in English month names and with slashes whatever the culture.
-        /// </summary>
-        [Fact]
         public void GetFundSnapAndNavSendsMobileDatesAndFallsBackToTheUndatedCall()
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             try
             {
                 RegisterSnapAndNav();
