@@ -27,14 +27,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// <returns>Returns a Dataset of type Datatable collection</returns>              
         public DataSet ProcessReportDataEx(ProcessParameters processParameters, string methodName)
         {
-            AMCSnapShot GFR = null;
+            AMCSnapShot amcSnapShot = null;
             try
             {
-                GFR = new AMCSnapShot(dataLibrary);
+                amcSnapShot = new AMCSnapShot(dataLibrary);
                 switch (methodName)
                 {
                     case "GetAMCSnapAndNav":
-                        return GFR.GetAMCSnapAndNav(processParameters);                   
+                        return amcSnapShot.GetAMCSnapAndNav(processParameters);                   
                     default:
                         throw new Bralerio.AppServices.Exception.Exception("Parameter missing or invalid, error occured in Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MFREClient.ShortTermGainLoss.ProcessReportDataEx() ");
                 }
@@ -45,7 +45,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                GFR = null;
+                amcSnapShot = null;
             }
         }
     }

@@ -28,14 +28,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// <returns>Returns a Dataset of type Datatable collection</returns>             
         public System.Data.DataSet ProcessReportDataEx(ProcessParameters processParameters, string methodName)
         {
-            DividentHistory GFR = null;
+            DividentHistory dividendHistory = null;
             try
             {
-                GFR = new DividentHistory(dataLibrary);
+                dividendHistory = new DividentHistory(dataLibrary);
                 switch (methodName)
                 {
                     case "GetDividendHistory":
-                        return GFR.GetDividendHistory(processParameters);
+                        return dividendHistory.GetDividendHistory(processParameters);
                  
                     default:
                         throw new Bralerio.AppServices.Exception.Exception("Parameter missing or invalid, error occured in Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MFREClient.ShortTermGainLoss.ProcessReportDataEx() ");
@@ -47,7 +47,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                GFR = null;
+                dividendHistory = null;
             }
         }
     }
