@@ -70,11 +70,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     IsBSETypeNav = "";
 
 
-                string SplidedCondition = processParameters.Item("Condition").Value.ToString();
+                string Condition = processParameters.Item("Condition").Value.ToString();
 
                 mysqlcommand = "EXECUTE " + applicationDBName + "." +
                 Bralerio.Shared.VMGold.DBSettings.DBObjectOwner + ".spREAMCWiseSnapShot '" + IsAMCSnap + "'," +
-                    "'" + IsBSETypeNav + "','" + SplidedCondition.Replace("'", "''") + "'";
+                    "'" + IsBSETypeNav + "','" + Condition.Replace("'", "''") + "'";
 
                 dtData = dataLibrary.GetDataTable(connection, mysqlcommand, "REFundSnapShotTable");
 
