@@ -50,14 +50,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 if (processParameters.Item("EcrWealth") != null)
                 {
                     
-                    DataTable dvData1 = dvData.Table.Copy();
-
                     mysqlcommand = "EXECUTE " +  applicationDBName + "." +
                     Bralerio.Shared.VMGold.DBSettings.DBObjectOwner + ".spGetDiviHis_eCRWealth "
-                     + System.Convert.ToInt32(dvData1.Rows[0][1]).ToString() + ","
-                     + System.Convert.ToInt32(dvData1.Rows[0][2]).ToString() + ","
-                     + System.Convert.ToInt32(dvData1.Rows[0][3]).ToString() + ","
-                     + System.Convert.ToInt32(dvData1.Rows[0][4]).ToString() + "";
+                     + System.Convert.ToInt32(dvData.Table.Rows[0][1]).ToString() + ","
+                     + System.Convert.ToInt32(dvData.Table.Rows[0][2]).ToString() + ","
+                     + System.Convert.ToInt32(dvData.Table.Rows[0][3]).ToString() + ","
+                     + System.Convert.ToInt32(dvData.Table.Rows[0][4]).ToString() + "";
 					 
                     result = dataLibrary.ExecuteDataset(connection, CommandType.Text, mysqlcommand);
                 }
