@@ -588,15 +588,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             string vstrAppDBName = "";
             try
             {
-                int? FundIDs = null;
-                decimal? FirstPage = null;
-                decimal? LastPage = null;
-                string strFundNA = "";
+                int? FundID = null;
+                decimal? FundRangeFrom = null;
+                decimal? FundRangeTo = null;
+                string strFundMana = "";
                 string strFundType = "";
-                string vsRiskUsers = "";
+                string vsFundRating = "";
                 string strFundName = "";
                 string vsPeriod = "";
-                string strBusi = "";
+                string strCallFrom = "";
                 string vsFundCate = "";
                 string vsFundClas = "";
                 string vFundSubCateID = "";
@@ -620,9 +620,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 ds = new DataSet();
                 arParms = new IDbDataParameter[15];
                 arParms[0] = new SqlParameter("@FundID", SqlDbType.Int);
-                FundIDs = processParameters.Item("FundID") != null ? Convert.ToInt32(processParameters.Item("FundID").Value) : FundIDs;
+                FundID = processParameters.Item("FundID") != null ? Convert.ToInt32(processParameters.Item("FundID").Value) : FundID;
                 // A null Nullable assigned to Value is stored as null, not DBNull.
-                arParms[0].Value = FundIDs;
+                arParms[0].Value = FundID;
                 arParms[1] = new SqlParameter("@FundCate", SqlDbType.VarChar);
                 vsFundCate = processParameters.Item("FundCate") != null ? Convert.ToString(processParameters.Item("FundCate").Value) : vsFundCate;
                 arParms[1].Value = vsFundCate;
@@ -630,17 +630,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 vsFundClas = processParameters.Item("FundClasId") != null ? Convert.ToString(processParameters.Item("FundClasId").Value) : vsFundClas;
                 arParms[2].Value = vsFundClas;
                 arParms[3] = new SqlParameter("@FundRating", SqlDbType.VarChar);
-                vsRiskUsers = processParameters.Item("FundRating") != null ? Convert.ToString(processParameters.Item("FundRating").Value) : vsRiskUsers;
-                arParms[3].Value = vsRiskUsers;
+                vsFundRating = processParameters.Item("FundRating") != null ? Convert.ToString(processParameters.Item("FundRating").Value) : vsFundRating;
+                arParms[3].Value = vsFundRating;
                 arParms[4] = new SqlParameter("@FundRangeFrom", SqlDbType.Decimal);
-                FirstPage = processParameters.Item("FundRangeFrom") != null ? Convert.ToDecimal(processParameters.Item("FundRangeFrom").Value) : FirstPage;
-                arParms[4].Value = FirstPage;
+                FundRangeFrom = processParameters.Item("FundRangeFrom") != null ? Convert.ToDecimal(processParameters.Item("FundRangeFrom").Value) : FundRangeFrom;
+                arParms[4].Value = FundRangeFrom;
                 arParms[5] = new SqlParameter("@FundRangeTo", SqlDbType.Decimal);
-                LastPage = processParameters.Item("FundRangeTo") != null ? Convert.ToDecimal(processParameters.Item("FundRangeTo").Value) : LastPage;
-                arParms[5].Value = LastPage;
+                FundRangeTo = processParameters.Item("FundRangeTo") != null ? Convert.ToDecimal(processParameters.Item("FundRangeTo").Value) : FundRangeTo;
+                arParms[5].Value = FundRangeTo;
                 arParms[6] = new SqlParameter("@FundMana", SqlDbType.VarChar);
-                strFundNA = processParameters.Item("FundMana") != null ? Convert.ToString(processParameters.Item("FundMana").Value) : strFundNA;
-                arParms[6].Value = strFundNA;
+                strFundMana = processParameters.Item("FundMana") != null ? Convert.ToString(processParameters.Item("FundMana").Value) : strFundMana;
+                arParms[6].Value = strFundMana;
                 arParms[7] = new SqlParameter("@Period", SqlDbType.VarChar);
                 vsPeriod = processParameters.Item("Period") != null ? Convert.ToString(processParameters.Item("Period").Value) : vsPeriod;
                 arParms[7].Value = vsPeriod;
@@ -648,8 +648,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 vFundSubCateID = processParameters.Item("FundSubCateID") != null ? Convert.ToString(processParameters.Item("FundSubCateID").Value) : vFundSubCateID;
                 arParms[8].Value = vFundSubCateID;
                 arParms[9] = new SqlParameter("@CallFrom", SqlDbType.VarChar);
-                strBusi = processParameters.Item("CallFrom") != null ? Convert.ToString(processParameters.Item("CallFrom").Value) : strBusi;
-                arParms[9].Value = strBusi;
+                strCallFrom = processParameters.Item("CallFrom") != null ? Convert.ToString(processParameters.Item("CallFrom").Value) : strCallFrom;
+                arParms[9].Value = strCallFrom;
                 arParms[10] = new SqlParameter("@FundType", SqlDbType.VarChar);
                 strFundType = processParameters.Item("FundType") != null ? Convert.ToString(processParameters.Item("FundType").Value) : strFundType;
                 arParms[10].Value = strFundType;
@@ -695,7 +695,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             try
             {
                 int? Type = 0;
-                int? FundCateId = -1;
+                int? FundSubCateID = -1;
                 int? AMCID = 0;
                 string Period = "3m";
                 AppDBName = processParameters.Item("AppDBName");
@@ -717,8 +717,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 Type = processParameters.Item("Type") != null ? Convert.ToInt32(processParameters.Item("Type").Value) : Type;
                 arParms[0].Value = Type;
                 arParms[1] = new SqlParameter("@FundSubCateID", SqlDbType.Int);
-                FundCateId = processParameters.Item("FundSubCateID") != null ? Convert.ToInt32(processParameters.Item("FundSubCateID").Value) : FundCateId;
-                arParms[1].Value = FundCateId;
+                FundSubCateID = processParameters.Item("FundSubCateID") != null ? Convert.ToInt32(processParameters.Item("FundSubCateID").Value) : FundSubCateID;
+                arParms[1].Value = FundSubCateID;
                 arParms[2] = new SqlParameter("@Period", SqlDbType.VarChar);
                 Period = processParameters.Item("Period") != null ? Convert.ToString(processParameters.Item("Period").Value) : Period;
                 arParms[2].Value = Period;
