@@ -47,7 +47,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         internal DataSet GetFundSnapAndNav(ProcessParameters processParameters)
         {
-            DataSet dsFundSnapNavCombined = null;
             DataSet dsFundSnap = null;
             DataTable dtFundSnapCombined = null;
             DataTable dtFundSnapAndNavCombined = null;
@@ -92,8 +91,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                         // The fund ID passes through Convert.ToInt32 before it is joined into the
                         // SQL, so only an integer can reach the EXECUTE text.
                         strSQLQuery = "EXECUTE " + vstrAppDBName + "." + DBSettings.DBObjectOwner + ".spREFundSnapShot " + Convert.ToInt32(dvFundIDs[index].Row[1]).ToString();
-                        dsFundSnapNavCombined = this.dataLibrary.ExecuteDataset(CommandType.Text, strSQLQuery);
-                        dtFundSnap = dsFundSnapNavCombined.Tables[0];
+                        dsFundSnap = this.dataLibrary.ExecuteDataset(CommandType.Text, strSQLQuery);
+                        dtFundSnap = dsFundSnap.Tables[0];
 
                         // The first fund's result is copied whole, schema and every row. Later
                         // funds add only their first row, mapped by column name, so each later
@@ -144,8 +143,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     else
                     {
                         strSQLQuery = "EXECUTE " + vstrAppDBName + "." + DBSettings.DBObjectOwner + ".spREFundSnapShot " + Convert.ToInt32(dvFundIDs[index].Row[1]).ToString();
-                        dsFundSnapNavCombined = this.dataLibrary.ExecuteDataset(CommandType.Text, strSQLQuery);
-                        dtFundSnap = dsFundSnapNavCombined.Tables[0];
+                        dsFundSnap = this.dataLibrary.ExecuteDataset(CommandType.Text, strSQLQuery);
+                        dtFundSnap = dsFundSnap.Tables[0];
 
                         // IsMobi may be missing, and reading .Value on it then throws. The catch
                         // turns that case, or any failure of the dated call, into the plain
@@ -231,14 +230,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     ds.Tables.Add(dtFundSnapCombined);
                     ds.Tables.Add(dtFundSnapAndNavCombined);
                 }
-                // dsFundSnapNavCombined holds only the last snapshot result, so any second table
+                // dsFundSnap holds only the last snapshot result, so any second table
                 // attached here comes from the final fund alone. Type 2 never sets it.
-                if (dsFundSnapNavCombined != null )
+                if (dsFundSnap != null )
                 {
-                    if (dsFundSnapNavCombined.Tables.Count > 1)
+                    if (dsFundSnap.Tables.Count > 1)
                     {
                         // Copy is needed because a DataTable can belong to only one DataSet.
-                        ds.Tables.Add(dsFundSnapNavCombined.Tables[1].Copy());
+                        ds.Tables.Add(dsFundSnap.Tables[1].Copy());
                     }
                 }
                 return ds;
